@@ -31,7 +31,7 @@ namespace Ixvarel.UltraSlim
 		/// <summary>
 		/// Line terminator exposed read-only through NewLine; it can only be changed here.
 		/// </summary>
-		private string _NewLine = "\r";
+		private string _NewLine = "\n";
 		private ChannelCollection _channelcollection;
 		private Channel _currentchannel;
 		private Channel _activechannel;
