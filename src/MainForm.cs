@@ -20,10 +20,9 @@ using System.Windows.Forms;
 		private System.Windows.Forms.ContextMenu m_menu;
 
 		/// <summary>
-		/// Main creates a second form, so this static instance and the form actually shown are
-		/// different objects; ConnectClick acts through this one.
+		/// The form that Main shows; the constructor sets it, and ConnectClick acts through it.
 		/// </summary>
-		public static MainForm mainform = new MainForm();
+		public static MainForm mainform;
 		public static ConnectionThreads connectionthreads;
 		public static FormatCommands formatcommands;
 		public static ProcessCommands processcommands;
@@ -44,6 +43,7 @@ using System.Windows.Forms;
 			CustomComponents();
 			// The delegate lets other threads ask for WriteToDisplay to run on the UI thread.
 			m_DelegateWriteToDisplay = new DelegateWriteToDisplay(WriteToDisplay);
+			mainform = this;
 			// These helpers are stored in static fields, so each new MainForm overwrites the ones
 			// set by the previous instance.
 			connectionthreads = new ConnectionThreads(this);
@@ -256,8 +256,12 @@ using System.Windows.Forms;
 					if(ms != null)
 						settings.activechannel = SetActiveChannel(ms.Channel);
 
-					//Set the text colour for this channel
-					DisplayBox.SelectionColor = GetColourFromHex(settings.activechannel.DefaultColour);
+					//Set the text colour for this channel; a private message, or a channel not in
+					//the settings, takes the colour of its type
+					if(settings.activechannel != null)
+						DisplayBox.SelectionColor = GetColourFromHex(settings.activechannel.DefaultColour);
+					else
+						SetColor(rt);
 				}
 				else
 				{
@@ -293,15 +297,13 @@ using System.Windows.Forms;
 
 		public void SetColor(Meebey.SmartIrc4net.ReceiveType rt)
 		{
-			DisplayBox.SelectionColor = GetColourFromHex(settings.outputformatcollection.GetOutputFormatByReceiveType(Meebey.SmartIrc4net.ReceiveType.RfcReplies).HTMLColour);
+			DisplayBox.SelectionColor = GetColourFromHex(settings.outputformatcollection.GetOutputFormatByReceiveType(rt).HTMLColour);
 		}
 
 		public void ConnectToIRC()
 		{
 			try
 			{
-				// The telnet path below checks the IRC connection too, so telnet only connects
-				// while IRC is not connected.
 				if(!ConnectionThreads.irc.IsConnected)
 				{
 					connectionthreads.Connect();
@@ -317,7 +319,7 @@ using System.Windows.Forms;
 		{
 			try
 			{
-				if(!ConnectionThreads.irc.IsConnected)
+				if(!ConnectionThreads.tc.IsConnected)
 				{
 					connectionthreads.TelnetConnect();
 				}
@@ -347,6 +349,11 @@ using System.Windows.Forms;
                 m_WorkerThread = new Thread(new ThreadStart(WorkerThreadFunctionReadIRC));
                 m_WorkerThread.Name = "Connection Thread";
                 m_WorkerThread.Start();
+
+                //Telnet listen thread; it must not keep the process alive once the window has closed
+                Thread telnetThread = new Thread(new ThreadStart(WorkerThreadFunctionReadTelnet));
+                telnetThread.IsBackground = true;
+                telnetThread.Start();
             }
             catch (Exception cc_exc)
             {

@@ -130,9 +130,9 @@ namespace Ixvarel.Telnet
 			{
 				if(!_IsConnected)
 					throw new ConnectionException("Not connected");
-				int wait = _SendDelay - (int)(DateTime.Now - _LastSend).TotalMilliseconds;
+				double wait = _SendDelay - (DateTime.Now - _LastSend).TotalMilliseconds;
 				if(wait > 0)
-					Thread.Sleep(wait);
+					Thread.Sleep((int)wait);
 				try
 				{
 					_Stream.Write(bytes, 0, bytes.Length);

@@ -319,9 +319,9 @@ namespace Meebey.SmartIrc4net
 			{
 				if(!_IsConnected)
 					throw new ConnectionException("Not connected");
-				int wait = _SendDelay - (int)(DateTime.Now - _LastSend).TotalMilliseconds;
+				double wait = _SendDelay - (DateTime.Now - _LastSend).TotalMilliseconds;
 				if(wait > 0)
-					Thread.Sleep(wait);
+					Thread.Sleep((int)wait);
 				try
 				{
 					byte[] bytes = Encoding.UTF8.GetBytes(line + "\r\n");

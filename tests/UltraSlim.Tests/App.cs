@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -20,6 +21,10 @@ namespace UltraSlim.Tests
 		public string Folder = Path.Combine(Path.GetTempPath(), "ultraslim-" + Guid.NewGuid().ToString("N"));
 		private Thread _UI;
 
+		private static int _Count;
+		/// <summary>A nick of its own for each run, so that one run's leftovers never clash with the next.</summary>
+		public string Nick = "US" + (++_Count) + "x" + new Random().Next(1000);
+
 		public App(bool withConfig = true, Func<string, string> editConfig = null)
 		{
 			Directory.CreateDirectory(Folder);
@@ -28,10 +33,11 @@ namespace UltraSlim.Tests
 			Environment.CurrentDirectory = Folder;
 			ConnectionThreads.irc = new Meebey.SmartIrc4net.IrcClient();
 			ConnectionThreads.tc = new Ixvarel.Telnet.TelnetClient();
-			_UI = new Thread(() => { MainForm f = new MainForm(); Form = f; Application.Run(f); });
+			MainForm.mainform = null;
+			_UI = new Thread(() => typeof(MainForm).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null));
 			_UI.SetApartmentState(ApartmentState.STA);
 			_UI.Start();
-			Wait(() => Form != null && Form.IsHandleCreated && Form.Visible);
+			Wait(() => (Form = MainForm.mainform) != null && Form.IsHandleCreated && Form.Visible);
 		}
 
 		public static string ShippedConfig
@@ -41,7 +47,7 @@ namespace UltraSlim.Tests
 
 		public void WriteConfig(Func<string, string> edit)
 		{
-			string config = ShippedConfig;
+			string config = ShippedConfig.Replace("LoginName=\"UltraSlim\"", "LoginName=\"" + Nick + "\"");
 			File.WriteAllText(Path.Combine(Folder, "config.xml"), edit == null ? config : edit(config));
 		}
 
@@ -76,6 +82,16 @@ namespace UltraSlim.Tests
 		{
 			On(() => Field<TextBox>("CommandBox").Text = line);
 			Key(Keys.Enter);
+		}
+
+		public Color ColourOf(string text)
+		{
+			return On(() =>
+			{
+				RichTextBox box = Field<RichTextBox>("DisplayBox");
+				box.Select(box.Text.IndexOf(text), text.Length);
+				return box.SelectionColor;
+			});
 		}
 
 		public bool Closed { get { return !_UI.IsAlive; } }

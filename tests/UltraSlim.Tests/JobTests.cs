@@ -32,5 +32,65 @@ namespace UltraSlim.Tests
 			app.On(() => app.Form.Close());
 			App.Wait(() => app.Closed);
 		}
+			[Fact]
+		public void Job04_ConnectLogsInAndJoinsAutoConnectChannels()
+		{
+			using(Peer bob = new Peer(Peer.IrcPort))
+			using(App app = new App())
+			{
+				bob.Send("JOIN #ultraslim");
+				bob.WaitFor("JOIN :#ultraslim");
+				app.Menu("Connect");
+				bob.WaitFor(":" + app.Nick + "!~" + app.Nick + "@127.0.0.1 JOIN :#ultraslim");
+				App.Wait(() => app.Status.Contains("[connected]"));
+			}
+		}
+
+		[Fact]
+		public void Job04_ConnectToUnreachableServerShowsError()
+		{
+			using(App app = new App(true, c => c.Replace("Port=\"6667\" />", "Port=\"1\" />")))
+			{
+				app.Menu("Connect");
+				app.WaitDisplay("ERROR: ");
+				Assert.False(ConnectionThreads.irc.IsConnected);
+			}
+		}
+
+		[Fact]
+		public void Job05_IncomingLinesShowInTheirFormAndColour()
+		{
+			using(Peer bob = new Peer(Peer.IrcPort))
+			using(App app = new App(true, c => c.Replace("ReceiveType=\"Join\" Colour=\"#808080\" Visible=\"true\"", "ReceiveType=\"Join\" Colour=\"#808080\" Visible=\"false\"")))
+			{
+				app.Menu("Connect");
+				App.Wait(() => app.Status.Contains("[connected]"));
+				bob.Send("JOIN #ultraslim");
+				bob.Send("PRIVMSG #ultraslim :hi there");
+				bob.Send("PART #ultraslim");
+				app.WaitDisplay("(#ultraslim)SIGN OFF: " + bob.Nick);
+				Assert.Contains("(#ultraslim)" + bob.Nick + " says: hi there", app.Display);
+				Assert.DoesNotContain("SIGN ON: " + bob.Nick, app.Display);
+				Assert.Equal(Color.FromArgb(0, 255, 0).ToArgb(), app.ColourOf(bob.Nick + " says: hi there").ToArgb());
+				Assert.Equal(Color.FromArgb(128, 128, 128).ToArgb(), app.ColourOf("SIGN OFF: " + bob.Nick).ToArgb());
+			}
+		}
+
+		[Fact]
+		public void Job06_TelnetTalkerIsReadAndWrittenWhileCurrent()
+		{
+			using(App app = new App())
+			using(Peer talker = new Peer(Peer.TalkerPort))
+			{
+				app.Menu("Connect");
+				App.Wait(() => ConnectionThreads.tc.IsConnected);
+				talker.Send("hello from the talker");
+				app.WaitDisplay("hello from the talker");
+				app.Key(Keys.Up);
+				Assert.Equal("NUTS", app.Form.settings.currentchannel.ConnectionType);
+				app.Type("hello talkers");
+				talker.WaitFor("hello talkers");
+			}
+		}
 	}
 }
