@@ -483,18 +483,23 @@ using System.Windows.Forms;
 			// An empty line sends nothing, but the box is still cleared and refocused.
 			if(!CommandBox.Text.Equals(""))
 			{
-
-				m_command = processcommands.ProcessCommandLine(CommandBox.Text);
+				try
+				{
+					m_command = processcommands.ProcessCommandLine(CommandBox.Text);
 		
-				// The current channel's ConnectionType chooses the transport; any value other than
-				// "IRC" goes to telnet.
-				if(settings.currentchannel.ConnectionType.Equals("IRC"))
-					SendIRCMessage(m_command);
-				else
-					SendTelnetMessage(m_command);
+					// The current channel's ConnectionType chooses the transport; any value other than
+					// "IRC" goes to telnet.
+					if(settings.currentchannel.ConnectionType.Equals("IRC"))
+						SendIRCMessage(m_command);
+					else
+						SendTelnetMessage(m_command);
 
-				WriteToDisplay(m_command.DisplayMessage,Meebey.SmartIrc4net.ReceiveType.Notice,null);
-
+					WriteToDisplay(m_command.DisplayMessage,Meebey.SmartIrc4net.ReceiveType.Notice,null);
+				}
+				catch(Exception kpe_exc)
+				{
+					WriteToDisplay("Command Error: " + kpe_exc.Message, Meebey.SmartIrc4net.ReceiveType.Error, null);
+				}
 			}
 			CommandBox.SelectionStart = CommandBox.Text.Length;
 			CommandBox.Focus();

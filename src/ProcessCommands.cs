@@ -36,6 +36,7 @@ namespace Ixvarel.UltraSlim
 					//Say
 					c.SendType = Meebey.SmartIrc4net.SendType.Message;
 					c.channel = mainform.settings.currentchannel;
+					c.MessageArray[0] = "";
 					c.DisplayMessage = ConnectionThreads.irc.Nickname + " says: ";
 					break;
 				case ";":
@@ -49,7 +50,7 @@ namespace Ixvarel.UltraSlim
 					//Say
 					c.SendType = Meebey.SmartIrc4net.SendType.Message;
 					// Commands that name a target read MessageArray[1], so a bare ".tell", "/msg",
-					// "/join" or "/nick" throws IndexOutOfRangeException.
+					// "/join" or "/nick" throws IndexOutOfRangeException, which KeyPressEnter shows.
 					c.channel.ChannelName = c.MessageArray[1];
 					c.MessageArray[0] = "";
 					c.MessageArray[1] = "";
@@ -117,10 +118,8 @@ namespace Ixvarel.UltraSlim
 			//Format DisplayMessage and RawMesage
 			if(c.MessageArray != null)
 			{
-				// Words are joined back with a trailing space each, and blanked words leave extra
-				// spaces; "/msg bob hi" gives "  hi ".
-				foreach(string s in c.MessageArray)
-					c.Message =  c.Message + s + " ";
+				// The words are joined back without the blanked ones; "/msg bob hi" gives "hi".
+				c.Message = String.Join(" ", c.MessageArray).Trim();
 			}
 
 			c.DisplayMessage = "(" + c.channel.ChannelName + ")You say: " + c.DisplayMessage + c.Message;

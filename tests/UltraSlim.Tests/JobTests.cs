@@ -92,5 +92,74 @@ namespace UltraSlim.Tests
 				talker.WaitFor("hello talkers");
 			}
 		}
+			[Fact]
+		public void Job07_TypedCommandsAreSentAndEchoed()
+		{
+			using(Peer bob = new Peer(Peer.IrcPort))
+			using(App app = new App())
+			{
+				bob.Send("JOIN #ultraslim");
+				app.Menu("Connect");
+				App.Wait(() => app.Status.Contains("[connected]"));
+				string from = ":" + app.Nick + "!~" + app.Nick + "@127.0.0.1 PRIVMSG ";
+				foreach(string line in new string[]{"hello world", ".say hi", ";waves", "/me dances", ".tell " + bob.Nick + " psst", "/msg " + bob.Nick + " yo", ".tell", "", "/join #jobseven", "/nick " + app.Nick + "n"})
+					app.Type(line);
+				bob.WaitFor(from + "#ultraslim :hello world");
+				bob.WaitFor(from + "#ultraslim :hi");
+				bob.WaitFor(from + "#ultraslim :\u0001ACTION waves\u0001");
+				bob.WaitFor(from + "#ultraslim :\u0001ACTION dances\u0001");
+				bob.WaitFor(from + bob.Nick + " :psst");
+				bob.WaitFor(from + bob.Nick + " :yo");
+				bob.WaitFor(" NICK :" + app.Nick + "n");
+				Assert.True(ConnectionThreads.irc.IsJoined("#jobseven", app.Nick + "n"));
+				Assert.Contains("(#ultraslim)You say: hello world", app.Display);
+				Assert.Contains("Command Error: ", app.Display);
+				App.Wait(() => app.Status.Contains("[" + app.Nick + "n]"));
+			}
+		}
+
+		[Fact]
+		public void ProcessCommandLine_SetsSendTypeTargetAndWords()
+		{
+			using(App app = new App())
+			{
+				ProcessCommands p = MainForm.processcommands;
+				Command c = p.ProcessCommandLine(".say hello  there");
+				Assert.Equal(new object[]{SendType.Message, "#ultraslim", "hello  there"}, new object[]{c.SendType, c.channel.ChannelName, c.Message});
+				c = p.ProcessCommandLine(";waves hi");
+				Assert.Equal(new object[]{SendType.Action, "#ultraslim", "waves hi"}, new object[]{c.SendType, c.channel.ChannelName, c.Message});
+				Assert.Equal("waves", p.ProcessCommandLine("; waves").Message);
+				Assert.Equal("dances", p.ProcessCommandLine("/me dances").Message);
+				c = p.ProcessCommandLine("/msg bob hi");
+				Assert.Equal(new object[]{SendType.Message, "bob", "hi"}, new object[]{c.SendType, c.channel.ChannelName, c.Message});
+				Assert.Equal("#ultraslim", app.Form.settings.currentchannel.ChannelName);
+				Assert.Equal("plain text", p.ProcessCommandLine("plain text").Message);
+				Assert.Throws<IndexOutOfRangeException>(() => p.ProcessCommandLine(".tell"));
+			}
+		}
+
+		[Fact]
+		public void Job08_UpAndDownCycleChannelsOnTheStatusLine()
+		{
+			using(App app = new App())
+			{
+				app.Key(Keys.Up);
+				Assert.StartsWith("     [talker]", app.Status);
+				app.Key(Keys.Up);
+				Assert.StartsWith("     [#ultraslim]", app.Status);
+				app.Key(Keys.Down);
+				Assert.StartsWith("     [talker]", app.Status);
+			}
+		}
+
+		[Fact]
+		public void Job11_KeyTypedIntoTheDisplayGoesToTheCommandBox()
+		{
+			using(App app = new App())
+			{
+				app.Raise(app.Field<RichTextBox>("DisplayBox"), "OnKeyPress", new KeyPressEventArgs('x'));
+				Assert.Equal("x", app.On(() => app.Field<TextBox>("CommandBox").Text));
+			}
+		}
 	}
 }
