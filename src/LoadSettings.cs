@@ -114,9 +114,6 @@ using System.IO;
 				mychannelnode= myconfig.GetElementsByTagName("Channel");
 				foreach(XmlNode n in mychannelnode)
 				{
-					// This resets the collection on the form's current settings for each element,
-					// not the one being built in s.
-					mainform.settings.channelcollection = new ChannelCollection();
 					Channel c = new Channel();
 					c.Alias = n.Attributes["Alias"].Value;
 					c.ChannelName = n.Attributes["ChannelName"].Value;
@@ -144,7 +141,6 @@ using System.IO;
 
 				foreach(XmlNode n in myoutputformatnode)
 				{
-					mainform.settings.outputformatcollection = new OutputFormatCollection();
 					OutputFormat of = new OutputFormat();
 
 					try

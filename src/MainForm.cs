@@ -53,15 +53,16 @@ using System.Windows.Forms;
             socketconnection = new Ixvarel.Socket.SocketConnection();
 			settings = new Settings();
 			urlcollection = new URLCollection();
-			// Settings must exist before GetSettings runs, because GetSettings writes ConfigXML
-			// onto the current settings object.
-			GetSettings();
 
 			// Forty blank lines push the first real output to the bottom of the display box.
 			for(int i=0;i<40;i++)
 			{
 				DisplayBox.AppendText(settings.NewLine); 
 			}
+
+			// Settings must exist before GetSettings runs, because GetSettings writes ConfigXML
+			// onto the current settings object.
+			GetSettings();
 			
 		}
 		
@@ -562,7 +563,8 @@ using System.Windows.Forms;
 			}
 			catch(Exception usb_exc)
 			{
-				WriteToDisplay("Set Status Error: " + usb_exc.Message, Meebey.SmartIrc4net.ReceiveType.Error, null);
+				// Written straight to the display: WriteToDisplay would call this method again.
+				DisplayBox.AppendText("Set Status Error: " + usb_exc.Message + settings.NewLine);
 			}
 
 

@@ -111,7 +111,7 @@ namespace UltraSlim.Tests
 				bob.WaitFor(from + bob.Nick + " :psst");
 				bob.WaitFor(from + bob.Nick + " :yo");
 				bob.WaitFor(" NICK :" + app.Nick + "n");
-				Assert.True(ConnectionThreads.irc.IsJoined("#jobseven", app.Nick + "n"));
+				App.Wait(() => ConnectionThreads.irc.IsJoined("#jobseven", app.Nick + "n"));
 				Assert.Contains("(#ultraslim)You say: hello world", app.Display);
 				Assert.Contains("Command Error: ", app.Display);
 				App.Wait(() => app.Status.Contains("[" + app.Nick + "n]"));
@@ -159,6 +159,32 @@ namespace UltraSlim.Tests
 			{
 				app.Raise(app.Field<RichTextBox>("DisplayBox"), "OnKeyPress", new KeyPressEventArgs('x'));
 				Assert.Equal("x", app.On(() => app.Field<TextBox>("CommandBox").Text));
+			}
+		}
+			[Fact]
+		public void Job02_StartWithoutConfigShowsErrorAndStaysOpen()
+		{
+			using(App app = new App(false))
+			{
+				Assert.Contains("Get Settings Error: File Not Found", app.Display);
+				Assert.True(app.On(() => app.Form.Visible));
+			}
+		}
+			[Fact]
+		public void Job03_LoadSettingsReadsConfigAgainAndKeepsSettingsWhenBroken()
+		{
+			using(App app = new App())
+			{
+				app.WriteConfig(c => c.Replace("#ultraslim", "#reloaded"));
+				app.Menu("Load Settings");
+				Assert.Equal("#reloaded", app.Form.settings.currentchannel.ChannelName);
+				app.WriteConfig(c => c.Replace("ReceiveType=\"ChannelMessage\"", "ReceiveType=\"Nonsense\""));
+				app.Menu("Load Settings");
+				app.WaitDisplay("Get Settings Error: ");
+				Assert.Equal(2, app.Form.settings.channelcollection.Count);
+				Assert.Equal(Color.FromArgb(255, 0, 0).ToArgb(), app.ColourOf("Get Settings Error: ").ToArgb());
+				app.Key(Keys.Up);
+				Assert.StartsWith("     [talker]", app.Status);
 			}
 		}
 	}
