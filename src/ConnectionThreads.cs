@@ -151,7 +151,7 @@ namespace Ixvarel.UltraSlim
 					irc.RfcPart(e.Data.MessageArray[1]);
 					break;
 				case "die":
-					
+					MainForm.Exit();
 					break;
 			}
 		}

@@ -18,6 +18,7 @@ using System.Windows.Forms;
 		private System.Windows.Forms.RichTextBox DisplayBox;
 		private System.Windows.Forms.Label StatusInfo;
 		private System.Windows.Forms.ContextMenu m_menu;
+		private System.Windows.Forms.NotifyIcon m_notifyicon;
 
 		/// <summary>
 		/// The form that Main shows; the constructor sets it, and ConnectClick acts through it.
@@ -70,6 +71,7 @@ using System.Windows.Forms;
 		{
 			BuildContextMenu();
 			this.Icon = new Icon(GetType(), "Icon1.ico");
+			BuildTrayIcon();
 			controlutil = new ControlUtil(this);
 			// The 100 here must match the value passed in MainForm__Resize so the splitter keeps
 			// the same layout after a resize.
@@ -179,6 +181,18 @@ using System.Windows.Forms;
 			m_menu.MenuItems.Add(1,new MenuItem("Load Settings",new EventHandler(this.LoadSettings)));
 		}
 
+		private void BuildTrayIcon() 
+		{
+			m_notifyicon = new NotifyIcon();
+			m_notifyicon.Icon = this.Icon;
+			m_notifyicon.Text = this.Text;
+			m_notifyicon.ContextMenu = new ContextMenu();
+			m_notifyicon.ContextMenu.MenuItems.Add(0,new MenuItem("Show",new EventHandler(this.Show_Click)));
+			m_notifyicon.ContextMenu.MenuItems.Add(1,new MenuItem("Hide",new EventHandler(this.Hide_Click)));
+			m_notifyicon.ContextMenu.MenuItems.Add(2,new MenuItem("Exit",new EventHandler(this.Exit_Click)));
+			m_notifyicon.Visible = true;
+		}
+
 		[STAThread]
 		static void Main() 
 		{
@@ -234,10 +248,11 @@ using System.Windows.Forms;
 			if(link != null && link.StartsWith("www.", StringComparison.OrdinalIgnoreCase))
 				link = "http://" + link;
 			Uri uri;
-			// Only http and https links are opened; any other scheme is still recorded below but
+			// Only http and https links are opened, in the desktop's browser through xdg-open (Mono
+			// starts no browser for a bare URL); any other scheme is still recorded below but
 			// never launched.
 			if(Uri.TryCreate(link, UriKind.Absolute, out uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
-				System.Diagnostics.Process.Start(uri.AbsoluteUri);
+				System.Diagnostics.Process.Start("xdg-open", "\"" + uri.AbsoluteUri + "\"");
 			urlcollection.Add(e.LinkText);
 		}
 
@@ -331,8 +346,12 @@ using System.Windows.Forms;
 			}
 		}
 
+		/// <summary>
+		/// Closes the window on its own thread, as closing it by hand does.
+		/// </summary>
 		public static void Exit()
 		{
+			mainform.Invoke(new MethodInvoker(mainform.Close));
 		}
 
 		protected void ConnectClick(Object who, EventArgs e) 
@@ -622,6 +641,7 @@ using System.Windows.Forms;
 			{
 				if( disposing ) 
 				{
+					m_notifyicon.Dispose();
 				}
 				base.Dispose( disposing );
 			}

@@ -1,5 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.Drawing;
+using System.IO;
+using System.Threading;
 using System.Windows.Forms;
 using Ixvarel.UltraSlim;
 using Meebey.SmartIrc4net;
@@ -26,13 +29,6 @@ namespace UltraSlim.Tests
 		}
 
 		[Fact]
-		public void Job14_ClosingTheWindowEndsTheProgram()
-		{
-			App app = new App();
-			app.On(() => app.Form.Close());
-			App.Wait(() => app.Closed);
-		}
-			[Fact]
 		public void Job04_ConnectLogsInAndJoinsAutoConnectChannels()
 		{
 			using(Peer bob = new Peer(Peer.IrcPort))
@@ -185,6 +181,115 @@ namespace UltraSlim.Tests
 				Assert.Equal(Color.FromArgb(255, 0, 0).ToArgb(), app.ColourOf("Get Settings Error: ").ToArgb());
 				app.Key(Keys.Up);
 				Assert.StartsWith("     [talker]", app.Status);
+			}
+		}
+			[Fact]
+		public void Job09_RemoteCommandsDumpJoinAndPart()
+		{
+			using(Peer bob = new Peer(Peer.IrcPort))
+			using(App app = new App())
+			{
+				app.Menu("Connect");
+				App.Wait(() => app.Status.Contains("[connected]"));
+				bob.Send("JOIN #ultraslim");
+				bob.Send("TOPIC #ultraslim :remote topic");
+				bob.Send("PRIVMSG " + app.Nick + " :dump_channel #ultraslim");
+				bob.WaitFor(":Name: '#ultraslim'");
+				bob.WaitFor(":Topic: 'remote topic'");
+				string users = bob.WaitFor(":Users: ");
+				Assert.Contains("(@)" + app.Nick + " => " + app.Nick, users);
+				Assert.Contains("()" + bob.Nick + " => " + bob.Nick, users);
+				bob.WaitFor(":</channel>");
+				bob.Send("PRIVMSG " + app.Nick + " :join #remote");
+				App.Wait(() => ConnectionThreads.irc.IsJoined("#remote", app.Nick));
+				bob.Send("PRIVMSG " + app.Nick + " :part #remote");
+				App.Wait(() => ConnectionThreads.irc.GetChannel("#remote") == null);
+			}
+		}
+
+		[Fact]
+		public void Job09_DieEndsTheProgramAsClosingDoes()
+		{
+			using(Peer bob = new Peer(Peer.IrcPort))
+			using(App app = new App())
+			{
+				app.Menu("Connect");
+				App.Wait(() => app.Status.Contains("[connected]"));
+				bob.Send("JOIN #ultraslim");
+				bob.Send("PRIVMSG " + app.Nick + " :die");
+				bob.WaitFor(":" + app.Nick + "!~" + app.Nick + "@127.0.0.1 QUIT");
+				App.Wait(() => app.Closed && !app.Field<Thread>("m_WorkerThread").IsAlive);
+			}
+		}
+
+		[Fact]
+		public void Job10_ClickedHttpLinkOpensThroughXdgOpenAndIsRecorded()
+		{
+			using(App app = new App())
+			{
+				string opened = Path.Combine(app.Folder, "opened");
+				File.WriteAllText(Path.Combine(app.Folder, "xdg-open"), "#!/bin/sh\necho \"$1\" >> " + opened + "\n");
+				Process.Start("chmod", "+x " + Path.Combine(app.Folder, "xdg-open")).WaitForExit();
+				string path = Environment.GetEnvironmentVariable("PATH");
+				Environment.SetEnvironmentVariable("PATH", app.Folder + ":" + path);
+				try
+				{
+					RichTextBox box = app.Field<RichTextBox>("DisplayBox");
+					app.Raise(box, "OnLinkClicked", new LinkClickedEventArgs("ftp://example.com/file"));
+					app.Raise(box, "OnLinkClicked", new LinkClickedEventArgs("http://example.com/page?a=1"));
+					App.Wait(() => File.Exists(opened));
+					Thread.Sleep(500);
+					Assert.Equal("http://example.com/page?a=1\n", File.ReadAllText(opened));
+					Assert.Contains("http://example.com/page?a=1", app.Form.urlcollection.ToArray());
+				}
+				finally
+				{
+					Environment.SetEnvironmentVariable("PATH", path);
+				}
+			}
+		}
+
+		[Fact]
+		public void Job12_ResizeKeepsTheSplitterLayout()
+		{
+			using(App app = new App())
+			{
+				app.On(() => app.Form.ClientSize = new Size(700, 500));
+				Panel main = app.Field<Panel>("pnlMain");
+				Assert.Equal(460, app.On(() => app.Field<RichTextBox>("DisplayBox").Height));
+				Assert.Equal(1, app.On(() => main.Controls.IndexOf(app.Form.controlutil.splitter)));
+				Assert.Equal(DockStyle.Fill, app.Field<Panel>("pnlCommand").Dock);
+			}
+		}
+
+		[Fact]
+		public void Job13_TrayMenuHidesShowsAndExits()
+		{
+			using(App app = new App())
+			{
+				Menu menu = app.Field<NotifyIcon>("m_notifyicon").ContextMenu;
+				app.On(() => menu.MenuItems[1].PerformClick());
+				Assert.False(app.On(() => app.Form.Visible));
+				app.On(() => menu.MenuItems[0].PerformClick());
+				Assert.True(app.On(() => app.Form.Visible));
+				app.On(() => menu.MenuItems[2].PerformClick());
+				App.Wait(() => app.Closed);
+			}
+		}
+
+		[Fact]
+		public void Job14_ClosingTheWindowDisconnectsAndEndsTheProgram()
+		{
+			using(Peer bob = new Peer(Peer.IrcPort))
+			using(App app = new App())
+			{
+				app.Menu("Connect");
+				App.Wait(() => app.Status.Contains("[connected]"));
+				bob.Send("JOIN #ultraslim");
+				bob.WaitFor("JOIN :#ultraslim");
+				app.On(() => app.Form.Close());
+				bob.WaitFor(":" + app.Nick + "!~" + app.Nick + "@127.0.0.1 QUIT");
+				App.Wait(() => app.Closed && !app.Field<Thread>("m_WorkerThread").IsAlive);
 			}
 		}
 	}
