@@ -73,6 +73,13 @@ namespace UltraSlim.Tests
 			On(() => { foreach(MenuItem m in Field<RichTextBox>("DisplayBox").ContextMenu.MenuItems) if(m.Text == text) m.PerformClick(); });
 		}
 
+		/// <summary>Chooses Connect and waits until the current channel is joined.</summary>
+		public void Connect()
+		{
+			Menu("Connect");
+			Wait(() => Status.Contains("[connected]"));
+		}
+
 		public void Key(Keys key)
 		{
 			Raise(Field<TextBox>("CommandBox"), "OnKeyUp", new KeyEventArgs(key));

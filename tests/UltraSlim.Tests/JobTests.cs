@@ -59,8 +59,7 @@ namespace UltraSlim.Tests
 			using(Peer bob = new Peer(Peer.IrcPort))
 			using(App app = new App(true, c => c.Replace("ReceiveType=\"Join\" Colour=\"#808080\" Visible=\"true\"", "ReceiveType=\"Join\" Colour=\"#808080\" Visible=\"false\"")))
 			{
-				app.Menu("Connect");
-				App.Wait(() => app.Status.Contains("[connected]"));
+				app.Connect();
 				bob.Send("JOIN #ultraslim");
 				bob.Send("PRIVMSG #ultraslim :hi there");
 				bob.Send("PART #ultraslim");
@@ -95,8 +94,7 @@ namespace UltraSlim.Tests
 			using(App app = new App())
 			{
 				bob.Send("JOIN #ultraslim");
-				app.Menu("Connect");
-				App.Wait(() => app.Status.Contains("[connected]"));
+				app.Connect();
 				string from = ":" + app.Nick + "!~" + app.Nick + "@127.0.0.1 PRIVMSG ";
 				foreach(string line in new string[]{"hello world", ".say hi", ";waves", "/me dances", ".tell " + bob.Nick + " psst", "/msg " + bob.Nick + " yo", ".tell", "", "/join #jobseven", "/nick " + app.Nick + "n"})
 					app.Type(line);
@@ -189,8 +187,7 @@ namespace UltraSlim.Tests
 			using(Peer bob = new Peer(Peer.IrcPort))
 			using(App app = new App())
 			{
-				app.Menu("Connect");
-				App.Wait(() => app.Status.Contains("[connected]"));
+				app.Connect();
 				bob.Send("JOIN #ultraslim");
 				bob.Send("TOPIC #ultraslim :remote topic");
 				bob.Send("PRIVMSG " + app.Nick + " :dump_channel #ultraslim");
@@ -213,8 +210,7 @@ namespace UltraSlim.Tests
 			using(Peer bob = new Peer(Peer.IrcPort))
 			using(App app = new App())
 			{
-				app.Menu("Connect");
-				App.Wait(() => app.Status.Contains("[connected]"));
+				app.Connect();
 				bob.Send("JOIN #ultraslim");
 				bob.Send("PRIVMSG " + app.Nick + " :die");
 				bob.WaitFor(":" + app.Nick + "!~" + app.Nick + "@127.0.0.1 QUIT");
@@ -283,8 +279,7 @@ namespace UltraSlim.Tests
 			using(Peer bob = new Peer(Peer.IrcPort))
 			using(App app = new App())
 			{
-				app.Menu("Connect");
-				App.Wait(() => app.Status.Contains("[connected]"));
+				app.Connect();
 				bob.Send("JOIN #ultraslim");
 				bob.WaitFor("JOIN :#ultraslim");
 				app.On(() => app.Form.Close());
