@@ -207,15 +207,7 @@ namespace UltraSlim.Tests
 		[Fact]
 		public void Job09_DieEndsTheProgramAsClosingDoes()
 		{
-			using(Peer bob = new Peer(Peer.IrcPort))
-			using(App app = new App())
-			{
-				app.Connect();
-				bob.Send("JOIN #ultraslim");
-				bob.Send("PRIVMSG " + app.Nick + " :die");
-				bob.WaitFor(":" + app.Nick + "!~" + app.Nick + "@127.0.0.1 QUIT");
-				App.Wait(() => app.Closed && !app.Field<Thread>("m_WorkerThread").IsAlive);
-			}
+			AssertEndsAsClosingDoes((app, bob) => bob.Send("PRIVMSG " + app.Nick + " :die"));
 		}
 
 		[Fact]
@@ -276,13 +268,19 @@ namespace UltraSlim.Tests
 		[Fact]
 		public void Job14_ClosingTheWindowDisconnectsAndEndsTheProgram()
 		{
+			AssertEndsAsClosingDoes((app, bob) => app.On(() => app.Form.Close()));
+		}
+
+		/// <summary>The peer sees the client QUIT, the window's thread and the IRC reader end.</summary>
+		private static void AssertEndsAsClosingDoes(Action<App, Peer> end)
+		{
 			using(Peer bob = new Peer(Peer.IrcPort))
 			using(App app = new App())
 			{
 				app.Connect();
 				bob.Send("JOIN #ultraslim");
 				bob.WaitFor("JOIN :#ultraslim");
-				app.On(() => app.Form.Close());
+				end(app, bob);
 				bob.WaitFor(":" + app.Nick + "!~" + app.Nick + "@127.0.0.1 QUIT");
 				App.Wait(() => app.Closed && !app.Field<Thread>("m_WorkerThread").IsAlive);
 			}
