@@ -20,6 +20,7 @@ namespace UltraSlim.Tests
 		public MainForm Form;
 		public string Folder = Path.Combine(Path.GetTempPath(), "ultraslim-" + Guid.NewGuid().ToString("N"));
 		private Thread _UI;
+		private volatile bool _Ready;
 
 		private static int _Count;
 		/// <summary>A nick of its own for each run, so that one run's leftovers never clash with the next.</summary>
@@ -34,10 +35,26 @@ namespace UltraSlim.Tests
 			ConnectionThreads.irc = new Meebey.SmartIrc4net.IrcClient();
 			ConnectionThreads.tc = new Ixvarel.Telnet.TelnetClient();
 			MainForm.mainform = null;
-			_UI = new Thread(() => typeof(MainForm).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null));
+			_UI = new Thread(() =>
+			{
+				Application.Idle += OnIdle;
+				typeof(MainForm).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+			});
 			_UI.SetApartmentState(ApartmentState.STA);
 			_UI.Start();
-			Wait(() => (Form = MainForm.mainform) != null && Form.IsHandleCreated && Form.Visible);
+			Wait(() => _Ready && (Form = MainForm.mainform) != null);
+		}
+
+		/// <summary>
+		/// The window is ready once its message loop first goes idle: before that, Mono runs an Invoke
+		/// from another thread on that thread, beside the window's own start.
+		/// </summary>
+		private void OnIdle(object sender, EventArgs e)
+		{
+			if(Thread.CurrentThread != _UI)
+				return;
+			_Ready = true;
+			Application.Idle -= OnIdle;
 		}
 
 		public static string ShippedConfig
