@@ -26,6 +26,9 @@ namespace Ixvarel.UltraSlim
 				mainform.Invoke(mainform.m_DelegateWriteToDisplay,new object[]{"Connecting", ReceiveType.Login, null});
 				irc.SendDelay = 200;
 				irc.ActiveChannelSyncing = true;
+				irc.OnError -= new ErrorEventHandler(this.OnError);
+				irc.OnRawMessage -= new IrcEventHandler(this.OnRawMessage);
+				irc.OnQueryMessage -= new IrcEventHandler(this.OnQueryMessage);
 				irc.OnError += new ErrorEventHandler(this.OnError);
 				irc.OnRawMessage += new IrcEventHandler(this.OnRawMessage);
 				irc.OnQueryMessage += new IrcEventHandler(this.OnQueryMessage);
@@ -106,6 +109,10 @@ namespace Ixvarel.UltraSlim
 
 		public void OnQueryMessage(object sender, Meebey.SmartIrc4net.IrcEventArgs e)
 		{
+			// Only the client's own nick gives these commands (the user's /msg to themself): the
+			// server lets no other connection hold that nick.
+			if (!irc.Nickname.Equals(e.Data.Nick))
+				return;
 			switch (e.Data.MessageArray[0])
 			{
 				case "dump_channel":

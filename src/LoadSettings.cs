@@ -118,8 +118,8 @@ using System.IO;
 					c.Alias = n.Attributes["Alias"].Value;
 					c.ChannelName = n.Attributes["ChannelName"].Value;
 					c.AutoConnect = bool.Parse(n.Attributes["AutoConnect"].Value);
-					c.DefaultColour = n.Attributes["DefaultColour"].Value;
-					c.ConnectionType = n.Attributes["ConnectionType"].Value;
+					c.DefaultColour = n.Attributes["DefaultColour"]?.Value;
+					c.ConnectionType = n.Attributes["ConnectionType"]?.Value;
 				
 
 					try

@@ -560,11 +560,10 @@ using System.Windows.Forms;
 			{
 				//Connection status
 
-					if(ConnectionThreads.irc.IsConnected)
-						if(ConnectionThreads.irc.IsJoined(settings.currentchannel.ChannelName,settings.LoginName))
-							connected_status = "connected";
-						else
-							connected_status = "disconnected";
+					if(ConnectionThreads.irc.IsConnected && ConnectionThreads.irc.IsJoined(settings.currentchannel.ChannelName,settings.LoginName))
+						connected_status = "connected";
+					else
+						connected_status = "disconnected";
 
 				StatusInfo.Text = "     [" + 
 					settings.currentchannel.ChannelName + "]" +

@@ -111,7 +111,7 @@ namespace Ixvarel.UltraSlim
 		{
 			foreach(Ixvarel.UltraSlim.URL u in this)
 			{
-				if(u.URLAddress.Equals(uu.URLAddress))
+				if(String.Equals(u.URLAddress, uu.URLAddress))
 					return true;
 
 			}

@@ -190,24 +190,30 @@ namespace UltraSlim.Tests
 				app.Connect();
 				bob.Send("JOIN #ultraslim");
 				bob.Send("TOPIC #ultraslim :remote topic");
+				// Another user's commands are only shown.
+				bob.Send("PRIVMSG " + app.Nick + " :join #bobs");
 				bob.Send("PRIVMSG " + app.Nick + " :dump_channel #ultraslim");
-				bob.WaitFor(":Name: '#ultraslim'");
-				bob.WaitFor(":Topic: 'remote topic'");
-				string users = bob.WaitFor(":Users: ");
+				app.WaitDisplay(bob.Nick + " tells you: dump_channel #ultraslim");
+				app.Type("/msg " + app.Nick + " dump_channel #ultraslim");
+				app.WaitDisplay(app.Nick + " tells you: Name: '#ultraslim'");
+				app.WaitDisplay(app.Nick + " tells you: Topic: 'remote topic'");
+				app.WaitDisplay("</channel>");
+				string users = Array.Find(app.On(() => app.Field<RichTextBox>("DisplayBox").Lines), l => l.StartsWith(app.Nick + " tells you: Users: "));
 				Assert.Contains("(@)" + app.Nick + " => " + app.Nick, users);
 				Assert.Contains("()" + bob.Nick + " => " + bob.Nick, users);
-				bob.WaitFor(":</channel>");
-				bob.Send("PRIVMSG " + app.Nick + " :join #remote");
+				app.Type("/msg " + app.Nick + " join #remote");
 				App.Wait(() => ConnectionThreads.irc.IsJoined("#remote", app.Nick));
-				bob.Send("PRIVMSG " + app.Nick + " :part #remote");
+				app.Type("/msg " + app.Nick + " part #remote");
 				App.Wait(() => ConnectionThreads.irc.GetChannel("#remote") == null);
+				Assert.Null(ConnectionThreads.irc.GetChannel("#bobs"));
+				Assert.False(bob.Has("<channel"));
 			}
 		}
 
 		[Fact]
 		public void Job09_DieEndsTheProgramAsClosingDoes()
 		{
-			AssertEndsAsClosingDoes((app, bob) => bob.Send("PRIVMSG " + app.Nick + " :die"));
+			AssertEndsAsClosingDoes((app, bob) => app.Type("/msg " + app.Nick + " die"));
 		}
 
 		[Fact]

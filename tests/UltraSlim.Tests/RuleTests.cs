@@ -16,10 +16,12 @@ namespace UltraSlim.Tests
 			LoadSettings load = new LoadSettings(null);
 			Settings s = load.LoadSettingsXML(" <config><LoginInfo LoginName=\"n\" LoginDesc=\"d\" ServerList=\"a,b\" Port=\"7\"/>"
 				+ "<Channel Alias=\"x\" ChannelName=\"#old\" AutoConnect=\"true\" DefaultColour=\"#123456\" ConnectionType=\"NUTS\"/>"
+				+ "<Channel Alias=\"y\" ChannelName=\"#older\" AutoConnect=\"false\"/>"
 				+ "<OutputFormat ReceiveType=\"Join\" Colour=\"Red\" Visible=\"false\"/></config> ");
 			Assert.Equal(new string[]{"a", "b"}, s.ServerList);
 			Assert.Equal(7, s.Port);
 			Assert.Equal(new object[]{"IRC", "#ffffff", true}, new object[]{s.channelcollection[0].ConnectionType, s.channelcollection[0].DefaultColour, s.channelcollection[0].AutoConnect});
+			Assert.Equal(new object[]{"IRC", "#ffffff"}, new object[]{s.channelcollection[1].ConnectionType, s.channelcollection[1].DefaultColour});
 			Assert.False(s.outputformatcollection.GetOutputFormatByReceiveType(ReceiveType.Join).Visible);
 			Assert.Throws<NullReferenceException>(() => load.LoadSettingsXML("<config><LoginInfo LoginName=\"n\"/></config>"));
 		}
