@@ -46,8 +46,8 @@ namespace UltraSlim.Tests
 		}
 
 		/// <summary>
-		/// The window is ready once its message loop first goes idle: before that, Mono runs an Invoke
-		/// from another thread on that thread, beside the window's own start.
+		/// The window is ready once its message loop first goes idle: before that, Mono runs another
+		/// thread's Invoke on the calling thread itself, beside the window's own start.
 		/// </summary>
 		private void OnIdle(object sender, EventArgs e)
 		{
