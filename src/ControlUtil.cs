@@ -64,7 +64,7 @@ namespace Ixvarel.UltraSlim
 			return splitter;
 		}
 
-		public void Resizeplitter(Control control1, Control control2, bool vertical, int pos)
+		public void ResizeSplitter(Control control1, Control control2, bool vertical, int pos)
 		{
 			Control container = control1.Parent;
 

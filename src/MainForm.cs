@@ -73,7 +73,7 @@ using System.Windows.Forms;
 			this.Icon = new Icon(GetType(), "Icon1.ico");
 			BuildTrayIcon();
 			controlutil = new ControlUtil(this);
-			// The 100 here must match the value passed in MainForm__Resize so the splitter keeps
+			// The 100 here must match the value passed in MainForm_Resize so the splitter keeps
 			// the same layout after a resize.
 			controlutil.AddSplitter(DisplayBox, pnlCommand, false, 100);
 		}
@@ -169,7 +169,7 @@ using System.Windows.Forms;
 			this.Text = "UltraSlim IRC";
 			this.Closing += new System.ComponentModel.CancelEventHandler(this.MainForm_Closing);
 			this.Load += new System.EventHandler(this.MainForm_Load);
-			this.Resize += new System.EventHandler(this.MainForm__Resize);
+			this.Resize += new System.EventHandler(this.MainForm_Resize);
 			this.pnlMain.ResumeLayout(false);
 			this.pnlCommand.ResumeLayout(false);
 			this.ResumeLayout(false);
@@ -629,9 +629,9 @@ using System.Windows.Forms;
 			}
 		}
 
-		private void MainForm__Resize(object sender, EventArgs e) 
+		private void MainForm_Resize(object sender, EventArgs e) 
 		{
-			controlutil.Resizeplitter(DisplayBox,pnlCommand,false,100);
+			controlutil.ResizeSplitter(DisplayBox,pnlCommand,false,100);
 		}
 
 		protected override void Dispose( bool disposing ) 
