@@ -54,10 +54,10 @@ namespace Ixvarel.UltraSlim
 			{
 				if (c.ConnectionType.Equals("NUTS"))
 				{
-					string[] connectiontype = new string[]{c.Server};
+					string[] servers = new string[]{c.Server};
 					try
 					{
-						tc.Connect(connectiontype, c.Port);
+						tc.Connect(servers, c.Port);
 					}
 					catch (Ixvarel.Telnet.ConnectionException e)
 					{
