@@ -40,9 +40,7 @@ namespace Ixvarel.UltraSlim
 
 		public Channel GetCurrentChannel()
 		{
-			Channel c = new Channel();
-			c = this[_CurrentIndex];
-			return c;
+			return this[_CurrentIndex];
 		}
 
 		public Channel GetChannelByName(string name)

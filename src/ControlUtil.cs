@@ -15,7 +15,6 @@ namespace Ixvarel.UltraSlim
 		public ControlUtil(MainForm form)
 		{
 			mainform = form;
-			Splitter splitter = new Splitter();
 		}
 
 		public Splitter AddSplitter(Control control1, Control control2, bool vertical, int pos)

@@ -230,7 +230,7 @@ using System.Windows.Forms;
 		/// </summary>
 		public Color GetColourFromHex(string hex)
 		{
-			Color c = new Color();
+			Color c;
 			try
 			{
 				c = ColorTranslator.FromHtml(hex);
@@ -305,9 +305,7 @@ using System.Windows.Forms;
 
 		public Channel SetActiveChannel(string ChannelName)
 		{
-			Channel c = new Channel();
-			c = settings.channelcollection.GetChannelByName(ChannelName);
-			return c;
+			return settings.channelcollection.GetChannelByName(ChannelName);
 		}
 
 
@@ -499,7 +497,7 @@ using System.Windows.Forms;
 
 		private void KeyPressEnter(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
-			Command m_command = new Command();
+			Command m_command;
 			// An empty line sends nothing, but the box is still cleared and refocused.
 			if(!CommandBox.Text.Equals(""))
 			{

@@ -195,8 +195,7 @@ namespace Ixvarel.UltraSlim
 		/// </summary>
 		public OutputFormat GetCurrentOutputFormat()
 		{
-			OutputFormat o=new OutputFormat();  o=this[_CurrentIndex];
-			return o;
+			return this[_CurrentIndex];
 		}
 		/// <summary>
 		/// Returns the first format with this receive type, or null if none matches; later entries
@@ -300,8 +299,7 @@ namespace Ixvarel.UltraSlim
 
 		public Display GetCurrentDisplay()
 		{
-			Display o=new Display();  o=this[_CurrentIndex];
-			return o;
+			return this[_CurrentIndex];
 		}
 		/// <summary>
 		/// Returns the first display of this type, or null.
