@@ -18,7 +18,7 @@ namespace Ixvarel.UltraSlim
 			foreach (Object i in ic)
 			{
 				if (i is Channel)
-					base.Add((Channel)i);
+					base.Add(i);
 			}
 		}
 

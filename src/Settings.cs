@@ -82,7 +82,7 @@ namespace Ixvarel.UltraSlim
 			{
 				if(o is Ixvarel.UltraSlim.URL)
 				{
-					base.Add((Ixvarel.UltraSlim.URL)o);
+					base.Add(o);
 				}
 			}
 		}
@@ -163,7 +163,7 @@ namespace Ixvarel.UltraSlim
 			{
 				if(o is Ixvarel.UltraSlim.OutputFormat)
 				{
-					base.Add((Ixvarel.UltraSlim.OutputFormat)o);
+					base.Add(o);
 				}
 			}
 		}
@@ -274,7 +274,7 @@ namespace Ixvarel.UltraSlim
 			{
 				if(o is Ixvarel.UltraSlim.Display)
 				{
-					base.Add((Ixvarel.UltraSlim.Display)o);
+					base.Add(o);
 				}
 			}
 		}
