@@ -10,10 +10,10 @@ using Xunit;
 
 namespace UltraSlim.Tests
 {
-	public class JobTests
+	public class ClientTests
 	{
 		[Fact]
-		public void Job01_StartShowsWindowWithSettingsAndWritesLineByLine()
+		public void StartShowsWindowWithSettingsAndWritesLineByLine()
 		{
 			using(App app = new App())
 			{
@@ -29,7 +29,7 @@ namespace UltraSlim.Tests
 		}
 
 		[Fact]
-		public void Job04_ConnectLogsInAndJoinsAutoConnectChannels()
+		public void ConnectLogsInAndJoinsAutoConnectChannels()
 		{
 			using(Peer bob = new Peer(Peer.IrcPort))
 			using(App app = new App())
@@ -43,7 +43,7 @@ namespace UltraSlim.Tests
 		}
 
 		[Fact]
-		public void Job04_ConnectToUnreachableServerShowsError()
+		public void ConnectToUnreachableServerShowsError()
 		{
 			using(App app = new App(true, c => c.Replace("Port=\"6667\" />", "Port=\"1\" />")))
 			{
@@ -54,7 +54,7 @@ namespace UltraSlim.Tests
 		}
 
 		[Fact]
-		public void Job05_IncomingLinesShowInTheirFormAndColour()
+		public void IncomingLinesShowInTheirFormAndColour()
 		{
 			using(Peer bob = new Peer(Peer.IrcPort))
 			using(App app = new App(true, c => c.Replace("ReceiveType=\"Join\" Colour=\"#808080\" Visible=\"true\"", "ReceiveType=\"Join\" Colour=\"#808080\" Visible=\"false\"")))
@@ -72,7 +72,7 @@ namespace UltraSlim.Tests
 		}
 
 		[Fact]
-		public void Job06_TelnetTalkerIsReadAndWrittenWhileCurrent()
+		public void TelnetTalkerIsReadAndWrittenWhileCurrent()
 		{
 			using(App app = new App())
 			using(Peer talker = new Peer(Peer.TalkerPort))
@@ -87,8 +87,8 @@ namespace UltraSlim.Tests
 				talker.WaitFor("hello talkers");
 			}
 		}
-			[Fact]
-		public void Job07_TypedCommandsAreSentAndEchoed()
+		[Fact]
+		public void TypedCommandsAreSentAndEchoed()
 		{
 			using(Peer bob = new Peer(Peer.IrcPort))
 			using(App app = new App())
@@ -96,7 +96,7 @@ namespace UltraSlim.Tests
 				bob.Send("JOIN #ultraslim");
 				app.Connect();
 				string from = ":" + app.Nick + "!~" + app.Nick + "@127.0.0.1 PRIVMSG ";
-				foreach(string line in new string[]{"hello world", ".say hi", ";waves", "/me dances", ".tell " + bob.Nick + " psst", "/msg " + bob.Nick + " yo", ".tell", "", "/join #jobseven", "/nick " + app.Nick + "n"})
+				foreach(string line in new string[]{"hello world", ".say hi", ";waves", "/me dances", ".tell " + bob.Nick + " psst", "/msg " + bob.Nick + " yo", ".tell", "", "/join #typed", "/nick " + app.Nick + "n"})
 					app.Type(line);
 				bob.WaitFor(from + "#ultraslim :hello world");
 				bob.WaitFor(from + "#ultraslim :hi");
@@ -105,7 +105,7 @@ namespace UltraSlim.Tests
 				bob.WaitFor(from + bob.Nick + " :psst");
 				bob.WaitFor(from + bob.Nick + " :yo");
 				bob.WaitFor(" NICK :" + app.Nick + "n");
-				App.Wait(() => ConnectionThreads.irc.IsJoined("#jobseven", app.Nick + "n"));
+				App.Wait(() => ConnectionThreads.irc.IsJoined("#typed", app.Nick + "n"));
 				Assert.Contains("(#ultraslim)You say: hello world", app.Display);
 				Assert.Contains("Command Error: ", app.Display);
 				App.Wait(() => app.Status.Contains("[" + app.Nick + "n]"));
@@ -133,7 +133,7 @@ namespace UltraSlim.Tests
 		}
 
 		[Fact]
-		public void Job08_UpAndDownCycleChannelsOnTheStatusLine()
+		public void UpAndDownCycleChannelsOnTheStatusLine()
 		{
 			using(App app = new App())
 			{
@@ -147,7 +147,7 @@ namespace UltraSlim.Tests
 		}
 
 		[Fact]
-		public void Job11_KeyTypedIntoTheDisplayGoesToTheCommandBox()
+		public void KeyTypedIntoTheDisplayGoesToTheCommandBox()
 		{
 			using(App app = new App())
 			{
@@ -155,8 +155,8 @@ namespace UltraSlim.Tests
 				Assert.Equal("x", app.On(() => app.Field<TextBox>("CommandBox").Text));
 			}
 		}
-			[Fact]
-		public void Job02_StartWithoutConfigShowsErrorAndStaysOpen()
+		[Fact]
+		public void StartWithoutConfigShowsErrorAndStaysOpen()
 		{
 			using(App app = new App(false))
 			{
@@ -164,8 +164,8 @@ namespace UltraSlim.Tests
 				Assert.True(app.On(() => app.Form.Visible));
 			}
 		}
-			[Fact]
-		public void Job03_LoadSettingsReadsConfigAgainAndKeepsSettingsWhenBroken()
+		[Fact]
+		public void LoadSettingsReadsConfigAgainAndKeepsSettingsWhenBroken()
 		{
 			using(App app = new App())
 			{
@@ -181,8 +181,8 @@ namespace UltraSlim.Tests
 				Assert.StartsWith("     [talker]", app.Status);
 			}
 		}
-			[Fact]
-		public void Job09_RemoteCommandsDumpJoinAndPart()
+		[Fact]
+		public void RemoteCommandsDumpJoinAndPart()
 		{
 			using(Peer bob = new Peer(Peer.IrcPort))
 			using(App app = new App())
@@ -211,13 +211,13 @@ namespace UltraSlim.Tests
 		}
 
 		[Fact]
-		public void Job09_DieEndsTheProgramAsClosingDoes()
+		public void DieEndsTheProgramAsClosingDoes()
 		{
 			AssertEndsAsClosingDoes((app, bob) => app.Type("/msg " + app.Nick + " die"));
 		}
 
 		[Fact]
-		public void Job10_ClickedHttpLinkOpensThroughXdgOpenAndIsRecorded()
+		public void ClickedHttpLinkOpensThroughXdgOpenAndIsRecorded()
 		{
 			using(App app = new App())
 			{
@@ -244,7 +244,7 @@ namespace UltraSlim.Tests
 		}
 
 		[Fact]
-		public void Job12_ResizeKeepsTheSplitterLayout()
+		public void ResizeKeepsTheSplitterLayout()
 		{
 			using(App app = new App())
 			{
@@ -257,7 +257,7 @@ namespace UltraSlim.Tests
 		}
 
 		[Fact]
-		public void Job13_TrayMenuHidesShowsAndExits()
+		public void TrayMenuHidesShowsAndExits()
 		{
 			using(App app = new App())
 			{
@@ -272,7 +272,7 @@ namespace UltraSlim.Tests
 		}
 
 		[Fact]
-		public void Job14_ClosingTheWindowDisconnectsAndEndsTheProgram()
+		public void ClosingTheWindowDisconnectsAndEndsTheProgram()
 		{
 			AssertEndsAsClosingDoes((app, bob) => app.On(() => app.Form.Close()));
 		}
