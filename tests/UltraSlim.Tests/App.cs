@@ -144,6 +144,12 @@ namespace UltraSlim.Tests
 				try { Form.BeginInvoke(new MethodInvoker(Form.Close)); } catch(Exception) {}
 				_UI.Join(15000);
 			}
+			// The program leaves the talker connection open when the window closes. Its reader reads
+			// ConnectionThreads.tc afresh after each line, so it would move on to the next run's
+			// connection and take lines meant for that run: closing the connection ends it.
+			object telnet = typeof(Ixvarel.Telnet.TelnetClient).GetField("_TcpClient", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ConnectionThreads.tc);
+			if(telnet != null)
+				((System.Net.Sockets.TcpClient)telnet).Close();
 		}
 	}
 }
